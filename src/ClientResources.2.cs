@@ -11,48 +11,6 @@ namespace ZalriLio.Licensing.Client
     /// </summary>   
     internal partial class ClientResources
     {
-        private static ResourceManager resourceMan;
-        private static CultureInfo resourceCulture;
-
-        #region Constructors
-        internal ClientResources()
-        {
-        }
-        #endregion Constructors
-
-        #region Properties
-        /// <summary>   
-        ///   Returns the cached ResourceManager instance used by this class.   
-        /// </summary>   
-        internal static ResourceManager ResourceManager
-        {
-            get
-            {
-                if (object.ReferenceEquals(resourceMan, null))
-                {
-                    ResourceManager temp = new ResourceManager("Client.Resources.ClientResources", typeof(ClientResources).Assembly);
-                    resourceMan = temp;
-                }
-                return resourceMan;
-            }
-        }
-
-        /// <summary>   
-        ///   Overrides the current thread's CurrentUICulture property for all   
-        ///   resource lookups using this strongly typed resource class.   
-        /// </summary>   
-        internal static CultureInfo Culture
-        {
-            get
-            {
-                return resourceCulture;
-            }
-            set
-            {
-                resourceCulture = value;
-            }
-        }
-
 		internal static string InvalidSerialNumber
         {
             get
@@ -170,14 +128,6 @@ namespace ZalriLio.Licensing.Client
 			get
 			{
 				return ResourceManager.GetString("WrongLicenceType", resourceCulture);
-			}
-		}
-
-		internal static string UnableToCreate
-		{
-			get
-			{
-				return ResourceManager.GetString("UnableToCreate", resourceCulture);
 			}
 		}
 
@@ -453,6 +403,5 @@ namespace ZalriLio.Licensing.Client
 			}
 		}
 
-		#endregion Properties
     }
 }

@@ -7,7 +7,7 @@ namespace ZalriLio.Licensing.Client {
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
-    internal class ClientResources {
+    internal partial class ClientResources {
         
         /// <summary>
         /// Created lazily by the ResourceManager getter and reused for every later lookup.

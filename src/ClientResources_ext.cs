@@ -36,54 +36,6 @@ namespace ZalriLio.Licensing.Client
 			}
 		}
 
-		internal static string ErrPassword
-		{
-			get
-			{
-				return ResourceManager.GetString("ErrPassword", resourceCulture);
-			}
-		}
-
-		internal static string ErrCred
-		{
-			get
-			{
-				return ResourceManager.GetString("ErrCred", resourceCulture);
-			}
-		}
-
-		internal static string ErrUser
-		{
-			get
-			{
-				return ResourceManager.GetString("ErrUser", resourceCulture);
-			}
-		}
-
-		internal static string HTTPProxyAuthNeeded
-		{
-			get
-			{
-				return ResourceManager.GetString("HTTPProxyAuthNeeded", resourceCulture);
-			}
-		}
-
-		internal static string HTTPProxyAuthFailed
-		{
-			get
-			{
-				return ResourceManager.GetString("HTTPProxyAuthFailed", resourceCulture);
-			}
-		}
-
-		internal static string MessageCancel
-		{
-			get
-			{
-				return ResourceManager.GetString("MessageCancel", resourceCulture);
-			}
-		}
-
 		internal static string LicenceDeactivationSucceeded
 		{
 			get
@@ -233,14 +185,6 @@ namespace ZalriLio.Licensing.Client
 			get
 			{
 				return ResourceManager.GetString("MessageActivateActivationServerUnknown", resourceCulture);
-			}
-		}
-
-		internal static string HTTProxy
-		{
-			get
-			{
-				return ResourceManager.GetString("HTTProxy", resourceCulture);
 			}
 		}
 

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 
 using ZalriLio.Licensing.Client.WizardBaseClasses;
-using ZalriLio.Licensing.ThreeTimesThree.Client;
 
 namespace ZalriLio.Licensing.Client.ActivationWizardInterface
 {

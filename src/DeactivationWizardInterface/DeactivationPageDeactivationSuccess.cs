@@ -82,7 +82,7 @@ namespace ZalriLio.Licensing.Client.DeactivationWizardInterface
 				WizardBaseClasses.DataInserts dis = new WizardBaseClasses.DataInserts(m_dataInserts, ardevent);
 				// Adds the serial number text so that the labels below can use the {SERIAL_NUMBER}
 				// placeholder.
-				dis.Add("{SERIAL_NUMBER}", DeactivationWizard.StrGetSerialNumbers);
+				dis.Add("{SERIAL_NUMBER}", new DeactivationWizard.StrInsertionStringDelegate(DeactivationWizard.StrGetSerialNumbers));
 				WizardBaseClasses.RichTextLabel rtlTemp;
 				// Output list of deactivated products
 				if (ardevent.DictSerialNums != null)

@@ -3,8 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using ZalriLio.Licensing.Client.WizardBaseClasses;
-using ZalriLio.Licensing.Client.HelpersUILib;
-using Licence = ZalriLio.Shared.SQL.Licensing.ZalriLioLicence;
 
 namespace ZalriLio.Licensing.Client.DeactivationWizardInterface
 {

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using ZalriLio.Licensing.Client.ServerComms;
 using ZalriLio.Licensing.Client.WizardBaseClasses;
-using Licence = ZalriLio.Shared.SQL.Licensing.ZalriLioLicence;
 
 namespace ZalriLio.Licensing.Client.DeactivationWizardInterface
 {

@@ -50,7 +50,7 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
             return (eTypesOfButton)( (int)eTypesOfButton.etbUserButtons + ( i - 1 ) );
         }
 
-        internal ButtonMask( ButtonBehaviour[] rgBB )
+        internal ButtonMask( params ButtonBehaviour[] rgBB )
         {
             this.m_rgBB = rgBB;
             this.m_bc = null;

@@ -9,9 +9,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.Xml;
 using System.Threading;
-using ZalriLio.Licensing.Client.TrialImplementation;
 using ZalriLio.Licensing.Client.ServerComms;
-using ZalriLio.Licensing.Client.Communication;
 
 namespace ZalriLio.Licensing.Client.WizardBaseClasses
 {
