@@ -36,7 +36,7 @@ namespace Deactivation.Tests
         [Fact]
         public void TrialExpiresAfterItsDays()
         {
-            SetFirstUsed(InstallAndStart(), DateTime.UtcNow.AddDays(-15));
+            SetFirstUsed(InstallAndStart(), DateTime.UtcNow.AddDays(-15).AddHours(1));
             Licence lic = Licence.GetLicence(ProductCode, Product, 1, 0, Location, 28);
             Assert.Equal(TrialStatus.InTrial, lic.TrialStatus);
             Assert.Equal(13, lic.DaysLeftInTrial);
