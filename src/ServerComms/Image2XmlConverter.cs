@@ -199,12 +199,14 @@ namespace ZalriLio.Licensing.Client.ServerComms
 			// Fill any remaining spaces with black to avoid encoding problems
 			for(;iCol<pal.Entries.Length;)
 				pal.Entries[iCol++] = Color.FromArgb(255, 0, 0, 0);
-			// Set the palette for the bitmap
-			bmp.Palette = pal;
+			// Set the palette for the bitmap; the formats above have none, and Mono's GDI+ refuses an
+			// empty one.
+			if (pal.Entries.Length > 0)
+				bmp.Palette = pal;
 			// DEAL WITH THE PIXEL DATA
 
 			// Lock the bits so that we can get the actual memory address
-			BitmapData bitmapData = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.ReadOnly, bmp.PixelFormat);
+			BitmapData bitmapData = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.WriteOnly, bmp.PixelFormat);
 			if (bitmapData == null)
 				return null;
 			// Create a .NET byte array to store the pixel data in
