@@ -45,8 +45,8 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
             m_mdCancel = mdCancel;
             m_strTitle = strTitle;
 
-            // A null entry stands for no button. Each given button closes the dialog and then
-            // reaches its own handler with its own command.
+            // A null entry stands for no button. Each given button reaches its own handler with its
+            // own command, and closes the dialog.
             List<ButtonMask.ButtonBehaviour> lstbb = new List<ButtonMask.ButtonBehaviour>();
             foreach (ButtonMask.ButtonBehaviour bb in rgbb)
             {
@@ -114,7 +114,6 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
         {
             if (!m_fHandled)
             {
-                m_fHandled = true;
                 Forward(m_closeHandler, m_mdCancel, "LicDlgClose", new EventArgs());
             }
         }
