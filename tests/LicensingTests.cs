@@ -13,14 +13,14 @@ namespace Deactivation.Tests
         [Fact]
         public void SerialNumbersNeedTheirFormatAndChecksum()
         {
-            Assert.True(Licensing.IsValidSerialNumber("123-456-123456-" + Checksum("123-456-123456")));
+            Assert.True(Licensing.IsValidSerialNumber(Serial("123-456-123456")));
             Assert.False(Licensing.IsValidSerialNumber("123-456-123456-0000"));
             Assert.False(Licensing.IsValidSerialNumber("123-456-12345"));
 
-            Assert.True(Licensing.IsValidSerialNumber("AB-1-C-12345-" + Checksum("AB-1-C-12345")));
-            Assert.True(Licensing.IsValidSerialNumber(" ab-1-c-12345-" + Checksum("AB-1-C-12345").ToLower() + " "));
+            Assert.True(Licensing.IsValidSerialNumber(Serial("AB-1-C-12345")));
+            Assert.True(Licensing.IsValidSerialNumber(" " + Serial("AB-1-C-12345").ToLower() + " "));
             Assert.False(Licensing.IsValidSerialNumber("AB-1-C-12345-0000"));
-            Assert.False(Licensing.IsValidSerialNumber("A1-1-C-12345-" + Checksum("A1-1-C-12345")));
+            Assert.False(Licensing.IsValidSerialNumber(Serial("A1-1-C-12345")));
         }
 
         [Fact]
@@ -99,7 +99,7 @@ namespace Deactivation.Tests
         [Fact]
         public void TheActivationRequestNamesTheLicence()
         {
-            string serial = "123-456-123456-" + Checksum("123-456-123456");
+            string serial = Serial("123-456-123456");
             string hash = Utils.StrMakeMachineHash("00AABBCCDDEE", "1a2b3c4d", "HOST-ONE");
             Licence lic = new Licence();
             lic.SerialNumber = serial;
@@ -122,11 +122,6 @@ namespace Deactivation.Tests
             Guid session;
             Assert.True(Guid.TryParse(root["session"].InnerText, out session));
             Assert.Equal(Thread.CurrentThread.CurrentUICulture.Name, root["locale"].InnerText);
-        }
-
-        internal static string Checksum(string text)
-        {
-            return Utils.CRC16(text).ToString("X4");
         }
     }
 }
