@@ -35,6 +35,21 @@ namespace Deactivation.Tests
             AssertSamePixels(icon, msg.m_imgIcon);
         }
 
+        [Theory]
+        [InlineData(1, 1, PixelFormat.Format32bppArgb)] // four bytes: not whole groups of three
+        [InlineData(3, 2, PixelFormat.Format24bppRgb)] // nine-byte rows, padded to twelve
+        public void AnIconOfAnyWidthComesBackWithItsPixels(int width, int height, PixelFormat format)
+        {
+            Bitmap icon = new Bitmap(width, height, format);
+            icon.SetPixel(0, 0, Color.Red);
+            icon.SetPixel(width - 1, height - 1, Color.FromArgb(12, 34, 56));
+
+            sErrorMessage msg = ErrorMessages.SEMGetErrorMessages(
+                "<Error><Icon>" + Image2XmlConverter.XmlConvertImage(icon, "IMAGE_ICON") + "</Icon></Error>", "Dialog");
+
+            AssertSamePixels(icon, msg.m_imgIcon);
+        }
+
         [Fact]
         public void AnErrorDocumentWithoutIconTitleOrDescriptionGetsTheDefaults()
         {

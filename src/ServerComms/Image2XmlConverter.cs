@@ -209,9 +209,11 @@ namespace ZalriLio.Licensing.Client.ServerComms
 			BitmapData bitmapData = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.WriteOnly, bmp.PixelFormat);
 			if (bitmapData == null)
 				return null;
-			// Create a .NET byte array to store the pixel data in
-			int pictureSize = bmp.Width*bmp.Height*bpp;
-			byte[] imageBuffer = new byte[pictureSize];
+			// Create a .NET byte array to store the pixel data in, rounded up to whole groups of
+			// three bytes as they were encoded
+			int rowSize = bmp.Width*bpp;
+			int pictureSize = rowSize*bmp.Height;
+			byte[] imageBuffer = new byte[(pictureSize+2)/3*3];
 			// Move to the start of the pixel data
 			int pos = 0;
 			int idx = 0;
@@ -221,7 +223,7 @@ namespace ZalriLio.Licensing.Client.ServerComms
 				int val = ConvertFromBase64(pictureXml.InnerText.Substring(pos, 6));
 				int cnt = int.Parse(pictureXml.InnerText.Substring(pictureXml.InnerText.IndexOf('[', pos)+1, pictureXml.InnerText.IndexOf(']', pos)-pictureXml.InnerText.IndexOf('[', pos)-1));
 				pos = pictureXml.InnerText.IndexOf(']', pos)+1;
-				if (cnt < 0 || cnt > (pictureSize - idx) / 3) {
+				if (cnt < 0 || cnt > (imageBuffer.Length - idx) / 3) {
 					bmp.UnlockBits(bitmapData);
 					bmp.Dispose();
 					return null;
@@ -233,8 +235,9 @@ namespace ZalriLio.Licensing.Client.ServerComms
 				}
 			}
 			// Copy the image data from the software array into
-			// the native GDI structure
-			System.Runtime.InteropServices.Marshal.Copy(imageBuffer, 0, bitmapData.Scan0, imageBuffer.Length);
+			// the native GDI structure, a row at a time as each row there may be padded
+			for (int y=0; y<bmp.Height; y++)
+				System.Runtime.InteropServices.Marshal.Copy(imageBuffer, y*rowSize, new IntPtr(bitmapData.Scan0.ToInt64() + (long)y*bitmapData.Stride), rowSize);
 			// Release the locked bits
 			bmp.UnlockBits(bitmapData);
 			return bmp;
@@ -286,12 +289,15 @@ namespace ZalriLio.Licensing.Client.ServerComms
 				return;
 			}
 			// Create a .NET byte array
-			// to store the pixel data in
-			int pictureSize = i.Width*i.Height*bpp;
-			byte[] imageBuffer = new byte[pictureSize];
+			// to store the pixel data in, rounded up to whole groups of three bytes with the last
+			// one padded with zeros
+			int rowSize = i.Width*bpp;
+			int pictureSize = rowSize*i.Height;
+			byte[] imageBuffer = new byte[(pictureSize+2)/3*3];
 			// Copy the image data from the GDI memory
-			// structures to our .NET byte array
-			System.Runtime.InteropServices.Marshal.Copy(curScan0, imageBuffer, 0, pictureSize);
+			// structures to our .NET byte array, a row at a time without each row's padding
+			for (int y=0; y<i.Height; y++)
+				System.Runtime.InteropServices.Marshal.Copy(new IntPtr(curScan0.ToInt64() + (long)y*bitmapData.Stride), imageBuffer, y*rowSize, rowSize);
 			int last = -1;
 			// For each little bunch of bytes
 			for (int j=0; j<pictureSize; j+=3) {
