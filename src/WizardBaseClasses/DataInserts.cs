@@ -101,7 +101,7 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
         }
         catch
         {
-          rtlNote.Text = rtfText;
+          rtlNote.Text = strRaw;
         }
       }
     }

@@ -796,6 +796,8 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
             ref SHFILEINFO psfi,
             uint cbSizeFileInfo,
             uint uFlags);
+        [DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
         public struct SHFILEINFO
         {
             public IntPtr hIcon;
@@ -820,7 +822,8 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
 
         /// <summary>
         /// With no icon given, the running executable's large shell icon is used. If the shell call
-        /// returns 0, the picture box stays empty. The form's Icon property is set as well.
+        /// returns 0, the picture box stays empty. The form's Icon property is set as well, to a copy,
+        /// since the shell's icon handle is the caller's to destroy.
         /// </summary>
         private void LoadParentApplicationIcons(Icon icon)
         {
@@ -830,7 +833,8 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
                 uint sizeFileInfo = (uint)Marshal.SizeOf(shinfo);
                 if (0 != SHGetFileInfo( Application.ExecutablePath, 0, ref shinfo, sizeFileInfo, AppIcon.SHGFI_ICON | AppIcon.SHGFI_LARGEICON))
                 {
-                    m_pbIcon.Image = (Icon = Icon.FromHandle(shinfo.hIcon)).ToBitmap();
+                    m_pbIcon.Image = (Icon = (Icon)Icon.FromHandle(shinfo.hIcon).Clone()).ToBitmap();
+                    DestroyIcon(shinfo.hIcon);
                 }
             }
             else
@@ -1102,7 +1106,7 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
             licErrDl.StartPosition = fShowInTaskbar ? FormStartPosition.CenterScreen :FormStartPosition.CenterParent;
 
             DialogResult dr = licErrDl.ShowDialog(wizfrmparampacket.m_form);
-
+            licErrDl.Dispose();
 
             return dr == DialogResult.OK;
         }
@@ -1163,6 +1167,7 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
 
 
             licDialogError.ShowDialog(wizformparampacket.m_form);
+            licDialogError.Dispose();
         }
 
     }

@@ -3,7 +3,7 @@
  * that thread and not on the UI thread. The worker waits on an event while the period is zero,
  * sleeps for the current period and fires Tick while it is positive, and exits once the period
  * goes negative. Change moves between these states, and Dispose sets a negative period to end the
- * thread and then waits for it.
+ * thread, waits for it and then releases the event.
  */
 using System;
 using System.Threading;
@@ -55,6 +55,7 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
       // can take up to one period if it was sleeping.
       Change(int.MinValue); // Use minvalue as special signal that we want to end the thread
       m_Thread.Join();
+      m_StartEvent.Close();
     }
     #endregion
 

@@ -91,6 +91,7 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
         {
           if (m_SpinnerImages[i] != null)
           {
+            m_SpinnerImages[i].Dispose();
             m_SpinnerImages[i] = null;
           }
         }
@@ -185,10 +186,10 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
           try
           {
             // Controls without a handle are skipped because BeginInvoke needs one, and Invalidate
-            // then runs on the control's own thread.
+            // then runs on the control's own thread, which then releases the region.
             if (window.IsHandleCreated)
             {
-              window.BeginInvoke(m = delegate { window.Invalidate(region); });
+              window.BeginInvoke(m = delegate { window.Invalidate(region); region.Dispose(); });
             }
           }
           catch (InvalidOperationException)

@@ -102,8 +102,8 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
         #region Key handling
 
         /// <summary>
-        /// Ctrl+A selects the whole text box whether or not Shift is held, since both the Keys.A
-        /// value and the lowercase 'a' code are accepted.
+        /// Ctrl+A selects the whole text box whether or not Shift is held, since the key code of A
+        /// is the same either way.
         /// </summary>
         internal static void HandleKeys( TextBox txtBox, KeyEventArgs e )
         {
@@ -111,7 +111,7 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
             {
                 // ccZZT: cc is a shortcut letter, ZZT means to swallow the case of the key
                 // pressed - ie, whether shift is down or not (fold these a-z:A-Z)
-                if( e.KeyValue == (int)Keys.A || e.KeyValue == 'a' )
+                if( e.KeyCode == Keys.A )
                 {
                     txtBox.SelectAll();
 
@@ -184,6 +184,8 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
                         MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly );
                     }
                 }
+
+                dlg.Dispose();
             }
         }
 
