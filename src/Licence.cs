@@ -1804,16 +1804,16 @@ namespace ZalriLio.Licensing.Client
 
         public bool DoDeactivation(string SerialNumber, Licence m_license)
         {
-            bool bases = false;
+            bool fDeactivated = false;
             try
             {
-                IDictionary<string, IList<Licence.Product>> s = Licensing.DictGetAllRegisteredProducts(true);
-                foreach (string Key in s.Keys)
+                IDictionary<string, IList<Licence.Product>> dictRegisteredProducts = Licensing.DictGetAllRegisteredProducts(true);
+                foreach (string Key in dictRegisteredProducts.Keys)
                 {
                     if (Key == SerialNumber)
                     {
                         IList<Licence.Product> InstalledProducts;
-                        s.TryGetValue(Key, out InstalledProducts);
+                        dictRegisteredProducts.TryGetValue(Key, out InstalledProducts);
                         
                         if (InstalledProducts.Count >= 1)
                         {
@@ -1823,7 +1823,7 @@ namespace ZalriLio.Licensing.Client
                             {
                                 arrProducts.Add(productInList.ProductName);
                             }
-                            bases = true;
+                            fDeactivated = true;
                             m_license.DoDeactivation(Key, true, arrProducts);
                         }
                     }
@@ -1833,7 +1833,7 @@ namespace ZalriLio.Licensing.Client
             {
                 return false;
             }
-            return bases;
+            return fDeactivated;
         }
             
         internal void DoDeactivation(string machineHash, string strSerialNo, bool fDeactivateDirectlyUsingWebService, IList<string> lstProducts)
@@ -2336,7 +2336,7 @@ namespace ZalriLio.Licensing.Client
 
         internal void DeactivateFromWebService(string machineHash, IntPtr windowHandle)
         {
-            DeactivateViaWebService2(this.DeactivateRequestXML(machineHash), windowHandle);
+            DeactivateViaWebService(this.DeactivateRequestXML(machineHash), windowHandle);
         }
 
         internal void ActivateFromWebService(IntPtr windowHandle, PersistStates eps)
@@ -2434,10 +2434,10 @@ namespace ZalriLio.Licensing.Client
 
         internal static void DeactivateViaWebServiceForRemote(string strSerialNumber, string strSession, string strMachineHash, System.Net.ICredentials proxyCredentials)
         {
-            Licence.DeactivateViaWebService2(Licensing.GetDeactivationRequest(strSerialNumber, strSession, null, strMachineHash), IntPtr.Zero);
+            Licence.DeactivateViaWebService(Licensing.GetDeactivationRequest(strSerialNumber, strSession, null, strMachineHash), IntPtr.Zero);
         }
 
-        internal static void DeactivateViaWebService2(string strDeactivateXML, IntPtr windowHandle)
+        internal static void DeactivateViaWebService(string strDeactivateXML, IntPtr windowHandle)
         {
             Activation webService = new Activation();
 
@@ -2459,8 +2459,6 @@ namespace ZalriLio.Licensing.Client
                 webService.Url = @"http://licensing.vendor.example/Activation.asmx";
             }
 
-            string strXMLActReq = strDeactivateXML;
-
             bool bRet = false;
             string strHolder;
             bool fCanTryOtherWay = false;
@@ -2468,7 +2466,7 @@ namespace ZalriLio.Licensing.Client
             string strFriendlyError;
             try
             {
-                bRet = Licensing.CheckWithProxyCode(windowHandle, webService, strXMLActReq, out strHolder, out strFriendlyError);
+                bRet = Licensing.CheckWithProxyCode(windowHandle, webService, strDeactivateXML, out strHolder, out strFriendlyError);
                 if (!bRet)
                 {
                     // Override tech error with nice message
@@ -2754,10 +2752,10 @@ namespace ZalriLio.Licensing.Client
             private string  m_strEdition            = "evaluation";
             public Product(){}
 
-            public Product(int iLicensingProductCode, int iLlicenseMajorVersion, int iLicenseMinorVersion, string strProductName, string strEdition)
+            public Product(int iLicensingProductCode, int iLicenseMajorVersion, int iLicenseMinorVersion, string strProductName, string strEdition)
             {
                 this.m_iLicenseProductCode = iLicensingProductCode;
-                this.m_iLicenseMajorVersion = iLlicenseMajorVersion;
+                this.m_iLicenseMajorVersion = iLicenseMajorVersion;
                 this.m_iLicenseMinorVersion = iLicenseMinorVersion;
                 this.m_strProductName = strProductName;
                 this.m_strEdition = strEdition;

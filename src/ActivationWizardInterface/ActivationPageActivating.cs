@@ -38,9 +38,9 @@ namespace ZalriLio.Licensing.Client.ActivationWizardInterface
             }
 		}
 
-		private void DoMessages(Boolean fTrailExtension)
+		private void DoMessages(Boolean fTrialExtension)
 		{
-			if (fTrailExtension)
+			if (fTrialExtension)
 			{
 				LblConnect.Text = m_wizfrmparampacket.m_dataInserts.HandleInserts(ClientResources.ACTIVATION_PAGE_ACTIVATING_TRIAL_EXTENSION);
 				LblHeader.Text = m_wizfrmparampacket.m_dataInserts.HandleInserts(ClientResources.ACTIVATION_PAGE_ACTIVATING_TRIAL_EXTENDING);

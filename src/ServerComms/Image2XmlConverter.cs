@@ -248,22 +248,22 @@ namespace ZalriLio.Licensing.Client.ServerComms
 		/// this will be the same XML document that will be returned to the remote
 		/// instance by means of the socket code
 		/// </summary>
-		/// <param name="i"></param>
+		/// <param name="bmp"></param>
 		/// <param name="xmlDoc"></param>
 		/// <param name="imgName"></param>
-		internal static void XmlConvertImage(Bitmap i, XmlDocument xmlDoc, string imgName) {
+		internal static void XmlConvertImage(Bitmap bmp, XmlDocument xmlDoc, string imgName) {
 			// Create the Image node
 			XmlElement imgNodeEl = xmlDoc.CreateElement(XML_NIS_IMAGE_NODE);
 			imgNodeEl.SetAttribute(XML_NIS_IMAGE_NAME_ATTRIB, imgName);
-			imgNodeEl.SetAttribute(XML_NIS_IMAGE_WIDTH_ATTRIB, i.Width.ToString());
-			imgNodeEl.SetAttribute(XML_NIS_IMAGE_HEIGHT_ATTRIB, i.Height.ToString());
+			imgNodeEl.SetAttribute(XML_NIS_IMAGE_WIDTH_ATTRIB, bmp.Width.ToString());
+			imgNodeEl.SetAttribute(XML_NIS_IMAGE_HEIGHT_ATTRIB, bmp.Height.ToString());
 			xmlDoc.DocumentElement.PrependChild(imgNodeEl);
 			// Create the palette node
 			XmlElement palNodeEl = xmlDoc.CreateElement(XML_NIS_PALETTE_NODE);
-			palNodeEl.SetAttribute(XML_NIS_PIXEL_FORMAT_ATTRIB, ((int)i.PixelFormat).ToString());
+			palNodeEl.SetAttribute(XML_NIS_PIXEL_FORMAT_ATTRIB, ((int)bmp.PixelFormat).ToString());
 			// Create the palette
 			int iCol = 0;
-			Color[] pal = i.Palette.Entries;
+			Color[] pal = bmp.Palette.Entries;
 			foreach(Color c in pal) {
 				iCol++;
 				XmlElement curColor = xmlDoc.CreateElement(XML_NIS_COLOR_NODE);
@@ -276,27 +276,27 @@ namespace ZalriLio.Licensing.Client.ServerComms
 
 			// Create the fill node
 			XmlElement fillNodeEl = xmlDoc.CreateElement(XML_NIS_IMAGE_DATA);
-			BitmapData bitmapData = i.LockBits(new Rectangle(0, 0, i.Width, i.Height), ImageLockMode.ReadOnly, i.PixelFormat);
-			System.Text.StringBuilder builder = new System.Text.StringBuilder(i.Width* i.Height*7);
+			BitmapData bitmapData = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.ReadOnly, bmp.PixelFormat);
+			System.Text.StringBuilder builder = new System.Text.StringBuilder(bmp.Width* bmp.Height*7);
 			int cnt =0;
 			// Lock the bits so that we can get the actual memory address
 
 			IntPtr curScan0 = bitmapData.Scan0;
 			// Find out how many bytes each pixel takes up
-			int bpp = IBytesPerPixel(i.PixelFormat);
+			int bpp = IBytesPerPixel(bmp.PixelFormat);
 			if (bpp == -1) {
-				i.UnlockBits(bitmapData);
+				bmp.UnlockBits(bitmapData);
 				return;
 			}
 			// Create a .NET byte array
 			// to store the pixel data in, rounded up to whole groups of three bytes with the last
 			// one padded with zeros
-			int rowSize = i.Width*bpp;
-			int pictureSize = rowSize*i.Height;
+			int rowSize = bmp.Width*bpp;
+			int pictureSize = rowSize*bmp.Height;
 			byte[] imageBuffer = new byte[(pictureSize+2)/3*3];
 			// Copy the image data from the GDI memory
 			// structures to our .NET byte array, a row at a time without each row's padding
-			for (int y=0; y<i.Height; y++)
+			for (int y=0; y<bmp.Height; y++)
 				System.Runtime.InteropServices.Marshal.Copy(new IntPtr(curScan0.ToInt64() + (long)y*bitmapData.Stride), imageBuffer, y*rowSize, rowSize);
 			int last = -1;
 			// For each little bunch of bytes
@@ -322,7 +322,7 @@ namespace ZalriLio.Licensing.Client.ServerComms
 			XmlText textXml = xmlDoc.CreateTextNode(builder.ToString());
 			fillNodeEl.AppendChild(textXml);
 			// Release the locked bits
-			i.UnlockBits(bitmapData);
+			bmp.UnlockBits(bitmapData);
 			imgNodeEl.AppendChild(fillNodeEl);
 		}
 	}

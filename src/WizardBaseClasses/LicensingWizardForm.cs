@@ -37,7 +37,7 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
         private bool m_fGivenUpWithMutexCheck;
         /// <summary>
         /// Button handler for the multiple-instances error dialog. Commands arrive with the "mxc-"
-        /// prefix added by ErrorPageIntermediateDelagate. Other command strings and other source
+        /// prefix added by ErrorPageIntermediateDelegate. Other command strings and other source
         /// types change neither flag, so the constructor loop shows the dialog again.
         /// </summary>
         private void RetryMutexCheck(object source, EventArgs e)
@@ -861,7 +861,7 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
         /// throws on the cast. Because the prefix is written back into the blob, each call adds it
         /// again.
         /// </summary>
-        internal static void ErrorPageIntermediateDelagate(
+        internal static void ErrorPageIntermediateDelegate(
             Object objSource,
             EventArgs evtArgs
             )
@@ -939,7 +939,7 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
                                                  ? new ButtonMask.ButtonBehaviour(
                                                        etb,
                                                        true,
-                                                       ErrorPageIntermediateDelagate,
+                                                       ErrorPageIntermediateDelegate,
                                                        strCmd,
                                                        objCompArgs
                                                        )
@@ -951,7 +951,7 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
                 eldbButtonMode,
                 new LicensingErrorPage( wizfrmparampacket, errMsg, errMsg.m_imgIcon),
                 new ButtonMask.ButtonBehaviour[] {bbTemp},
-                ErrorPageIntermediateDelagate,
+                ErrorPageIntermediateDelegate,
                 objCompArgs,
                 errMsg.m_strDialogTitle,
                 fShowInTaskBar
@@ -1124,15 +1124,15 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
             Object source,
             WizardFormParametersPacket wizformparampacket)
         {
-            ButtonMask.DataBlob sMouse;
-            sMouse = new ButtonMask.DataBlob();
-            sMouse.m_source = source;
+            ButtonMask.DataBlob datablob;
+            datablob = new ButtonMask.DataBlob();
+            datablob.m_source = source;
 
             MessageData mdTmp;
             mdTmp.m_e = new EventArgs();
             mdTmp.m_bhd = (source1, e ) => {};
             mdTmp.m_strPrefix = "OK-";
-            mdTmp.m_source = sMouse;
+            mdTmp.m_source = datablob;
 
             sErrorMessage errMsg = ErrorMessages.
                 SEMGetErrorMessages(ClientResources.LICENSING_REGISTRY_CORRUPTED_DETAIL,
@@ -1146,7 +1146,7 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
                 new ButtonMask.ButtonBehaviour(ButtonMask.EtbMakeUser(1),
                                                true,
                                                true,
-                                               ErrorPageIntermediateDelagate,
+                                               ErrorPageIntermediateDelegate,
                                                "OK",
                                                mdTmp,
                                                ClientResources.BUTTON_TEXT_OK);
@@ -1156,7 +1156,7 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
                       wizformparampacket,
                       LicensingDialog.eLicensingDialogButtonsMode.eCloseButtonWithDefaultHandlers,
                       new ButtonMask.ButtonBehaviour[] {bbTemp},
-                      ErrorPageIntermediateDelagate,
+                      ErrorPageIntermediateDelegate,
                       mdTmp,
                       errMsg.m_strDialogTitle);
 

@@ -40,7 +40,7 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
 
         internal delegate void StartThreadDelegate();
 
-        protected event LicensingPageBase.HandleButtonActivationHandler m_HandleButtonClick;
+        protected event LicensingPageBase.HandleButtonActivationHandler m_HandleButtonActivation;
 
         internal event LicensingWorkerEventHandler m_LicensingWorkerEventHandler;
 
@@ -77,7 +77,7 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
             m_threadLicenseProduct = null;
 
             //hook up button event
-            m_HandleButtonClick += m_wizfrmparampacket.m_HandleButtonActivation;
+            m_HandleButtonActivation += m_wizfrmparampacket.m_HandleButtonActivation;
 
             //create work completed delegate
             m_delWorkCompleted = OnWorkCompleted;
@@ -366,7 +366,7 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
                 // this page is visible.
                 m_wizfrmparampacket.m_form.Closing += m_form_Closing;
                 //enable cancel only
-                this.m_HandleButtonClick(ButtonMask.eTypesOfButton.etbCancel, true, true);
+                this.m_HandleButtonActivation(ButtonMask.eTypesOfButton.etbCancel, true, true);
                 // m_fInvoked stops a second worker from starting each time the page is shown
                 // again.
                 if (m_fInvoked == false)
