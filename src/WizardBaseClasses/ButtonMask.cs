@@ -230,7 +230,7 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
         /// </summary>
         private static eTypesOfButton EtbGet(int i)
         {
-            if (i >= 0 && i <= 8)
+            if (i >= 0 && i <= (int)eTypesOfButton.etbMax)
                 return (eTypesOfButton)i;
 
             return eTypesOfButton.etbInvalid;

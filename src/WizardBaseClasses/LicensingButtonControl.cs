@@ -77,7 +77,7 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
                 CreateNewButton( iTrueIndex );
             }
 
-            return m_lstButtons[i + 9];
+            return m_lstButtons[iTrueIndex];
         }
 
         /// <summary>
