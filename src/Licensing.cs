@@ -338,19 +338,16 @@ namespace ZalriLio.Licensing.Client {
 						if (rkeyTemp == null) {
 							return;
 						}
-						foreach (string str0 in rkeyTemp.GetSubKeyNames()) {
-							string strProductVersion = str0;
+						foreach (string strProductVersion in rkeyTemp.GetSubKeyNames()) {
 							listVersions.Add(strProductVersion);
 						}
 						rkeyTemp.Close();
 
-						foreach (string str1 in rkeyProduct.GetSubKeyNames()) {
-							string strProductVersion = str1;
+						foreach (string strProductVersion in rkeyProduct.GetSubKeyNames()) {
 							listVersions.Remove(strProductVersion);
 						}
 
-						foreach (string str2 in listVersions) {
-							string strProductVersion = str2;
+						foreach (string strProductVersion in listVersions) {
 							Licence.Product product = new Licence.Product();
 							product.ProductName = strExternalProductName;
 							product.Edition = "";
@@ -583,13 +580,11 @@ namespace ZalriLio.Licensing.Client {
 
             byte[] datatoencode = UTF8Encoding.UTF8.GetBytes(requestdata);
 
-            byte[] encrypteddata = rsaprovider.SignData(datatoencode, new SHA1Managed() as object);
+            byte[] encrypteddata = rsaprovider.SignData(datatoencode, new SHA1Managed());
 
             string signature = System.Convert.ToBase64String(encrypteddata);
 
-            string fulldeactivationrequest = "<deactivationrequest>\r\n" + requestdata + "\r\n<signature>\r\n" + signature + "\r\n</signature>\r\n</deactivationrequest>\r\n";
-
-            return fulldeactivationrequest;
+            return "<deactivationrequest>\r\n" + requestdata + "\r\n<signature>\r\n" + signature + "\r\n</signature>\r\n</deactivationrequest>\r\n";
         }
     }
 }

@@ -268,7 +268,7 @@ namespace ZalriLio.Licensing.Client
             {
                 cmd.Parameters.Add("@value_name", SqlDbType.NVarChar).Value = valueName;
                 cmd.Parameters.Add("@type", SqlDbType.NVarChar).Value = strType;
-                cmd.Parameters.Add("@value", dbtValue).Value = value ?? (object)DBNull.Value;
+                cmd.Parameters.Add("@value", dbtValue).Value = value ?? DBNull.Value;
                 cmd.ExecuteNonQuery();
             }
         }

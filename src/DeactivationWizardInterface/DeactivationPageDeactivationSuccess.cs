@@ -58,8 +58,7 @@ namespace ZalriLio.Licensing.Client.DeactivationWizardInterface
 				foreach (Licence.Product product in listInnerProductList)
 				{
 					// Leading spaces indent each product name in the list.
-					string sInsertThis = "     " + product;
-					this.ListView.Items.Add(sInsertThis);
+					this.ListView.Items.Add("     " + product);
 				}
 			}
 			// Shows the remaining-licences label once the list is filled.

@@ -206,9 +206,7 @@ namespace ZalriLio.Licensing.Client.DeactivationWizardInterface
 			{
 				ButtonMask.DataBlob objDataBlob = (ButtonMask.DataBlob)source;
 
-                string strSetting = objDataBlob.m_objUserSpecifiedCmd as string;
-
-			    switch (strSetting)
+			    switch (objDataBlob.m_objUserSpecifiedCmd as string)
 			    {
 			        case "HelpRequested":
 			            Process.Start("http://www.vendor.example/Products/Licensing/v_2/DeactivationHelp");

@@ -102,8 +102,7 @@ namespace ZalriLio.Licensing.Client.ServerComms
 									  (byte)((val >> 12) & 0x3F),
 									  (byte)((val >> 18) & 0x3F)
 								  };
-			string str = Convert.ToBase64String(b);
-			return str.Substring(0, 6);
+			return Convert.ToBase64String(b).Substring(0, 6);
 		}
 		#region Description
 		/// <summary>
@@ -113,8 +112,7 @@ namespace ZalriLio.Licensing.Client.ServerComms
 		/// <returns></returns>
 		#endregion
 		private static int ConvertFromBase64(string s) {
-			string str = s + "==";
-			byte[] data = Convert.FromBase64String(str);
+			byte[] data = Convert.FromBase64String(s + "==");
 			int val = 0;
 			for (int i=0; i<data.Length; i++)
 				val |= ((int)data[i] << (i*6));
@@ -192,8 +190,7 @@ namespace ZalriLio.Licensing.Client.ServerComms
 			foreach(XmlElement color in paletteXmlEl.ChildNodes) {
 				if (color.Name == XML_NIS_COLOR_NODE && iCol < pal.Entries.Length) {
 					int val = int.Parse(color.FirstChild.InnerText, System.Globalization.NumberStyles.HexNumber);
-					Color c = Color.FromArgb(val);
-					pal.Entries[iCol++] = c;
+					pal.Entries[iCol++] = Color.FromArgb(val);
 				}
 			}
 			// Fill any remaining spaces with black to avoid encoding problems

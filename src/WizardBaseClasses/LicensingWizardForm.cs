@@ -870,8 +870,7 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
             {
                 MessageData me = (MessageData)objSource;
                 ButtonMask.DataBlob db = ((ButtonMask.DataBlob)me.m_source);
-                db.m_objUserSpecifiedCmd = me.m_strPrefix +
-                                           ((ButtonMask.DataBlob) me.m_source).m_objUserSpecifiedCmd;
+                db.m_objUserSpecifiedCmd = me.m_strPrefix + db.m_objUserSpecifiedCmd;
                 me.m_source = db;
                 me.m_bhd(me.m_source, me.m_e);
             }

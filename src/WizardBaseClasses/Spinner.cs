@@ -130,8 +130,7 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
       graphics.DrawImage(SpinnerImage, rect);
 
       m_SpinnerNeedsRepaint = true;
-      Region region = GetRegion(window);
-      region.Union(rect);
+      GetRegion(window).Union(rect);
     }
 
     public void ToggleSpinner()
@@ -177,8 +176,6 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
 
         foreach (KeyValuePair<Control, Region> pair in regions)
         {
-          MethodInvoker m = null;
-
           // Can't let go of the closure variables because we're access them from MethodInvoker,
           // so copy them into locals which we won't cheat over.
           Control window = pair.Key;
@@ -189,7 +186,7 @@ namespace ZalriLio.Licensing.Client.WizardBaseClasses
             // then runs on the control's own thread, which then releases the region.
             if (window.IsHandleCreated)
             {
-              window.BeginInvoke(m = delegate { window.Invalidate(region); region.Dispose(); });
+              window.BeginInvoke((MethodInvoker)delegate { window.Invalidate(region); region.Dispose(); });
             }
           }
           catch (InvalidOperationException)
